@@ -1,0 +1,6 @@
+namespace LORVETRO.GenericBL
+{
+    public class BasePage : System.Web.UI.Page
+    {
+    }
+}

@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+An error occurred while processing your payment request.

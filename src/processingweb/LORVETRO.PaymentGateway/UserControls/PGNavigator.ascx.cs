@@ -1,0 +1,3 @@
+public partial class UserControls_PGNavigator : System.Web.UI.UserControl
+{
+}
