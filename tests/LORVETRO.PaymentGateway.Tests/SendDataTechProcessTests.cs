@@ -170,8 +170,8 @@ namespace LORVETRO.PaymentGateway.Tests
             Dictionary<string, string> dictForm = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(page.Content.ReadAsStringAsync().Result, "<input[^>]*type=\"hidden\"[^>]*>"))
             {
-                string strName2 = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                dictForm[strName2] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+                string strField = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+                dictForm[strField] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
             }
             dictForm["__EVENTTARGET"] = strTarget;
             dictForm[strName] = strValue;
