@@ -154,9 +154,19 @@ namespace LORVETRO.PaymentGateway.Tests
 
         private static string Field(string strHtml, string strId)
         {
-            Match m = Regex.Match(strHtml, "<input name=\"" + strId + "\"[^>]*?(value=\"([^\"]*)\")?\\s*/>");
-            Assert.True(m.Success, strId + " not found");
-            return WebUtility.HtmlDecode(m.Groups[2].Value);
+            return HiddenFields(strHtml)[strId];
+        }
+
+        // the form's hidden fields, name to value
+        private static Dictionary<string, string> HiddenFields(string strHtml)
+        {
+            Dictionary<string, string> dictForm = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(strHtml, "<input[^>]*type=\"hidden\"[^>]*>"))
+            {
+                string strField = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+                dictForm[strField] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+            }
+            return dictForm;
         }
 
         private HttpResponseMessage Get(string strQuery)
@@ -167,12 +177,7 @@ namespace LORVETRO.PaymentGateway.Tests
         // posts the form back as a browser does: its hidden fields, the event target and one changed field
         private HttpResponseMessage Post(string strQuery, HttpResponseMessage page, string strTarget, string strName, string strValue)
         {
-            Dictionary<string, string> dictForm = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(page.Content.ReadAsStringAsync().Result, "<input[^>]*type=\"hidden\"[^>]*>"))
-            {
-                string strField = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
-                dictForm[strField] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
-            }
+            Dictionary<string, string> dictForm = HiddenFields(page.Content.ReadAsStringAsync().Result);
             dictForm["__EVENTTARGET"] = strTarget;
             dictForm[strName] = strValue;
             return client.PostAsync(strPageUrl + "?" + strQuery, new FormUrlEncodedContent(dictForm)).Result;
