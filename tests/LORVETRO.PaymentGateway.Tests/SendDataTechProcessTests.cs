@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using GenericDBManipulation;
@@ -18,8 +20,7 @@ namespace LORVETRO.PaymentGateway.Tests
     {
         private const string strPageUrl = "http://127.0.0.1:8080/SendDataTechProcess.aspx";
         private static readonly string strSiteFolder = SiteFolder();
-        private static readonly string strConnString = XDocument.Load(Path.Combine(strSiteFolder, "web.config"))
-            .Descendants("add").First(a => (string)a.Attribute("key") == "PG_CONN_STRING").Attribute("value").Value;
+        private static readonly string strConnString = Setting("PG_CONN_STRING");
         private readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
         public SendDataTechProcessTests()
@@ -79,6 +80,11 @@ namespace LORVETRO.PaymentGateway.Tests
             string strLog = File.ReadAllText(strLogFile).Substring(nLogStart);
             Assert.Contains("Page Load\tPage Load: Session is invalid for netnet user.", strLog);
             Assert.Contains("It is passed as TRADING", strLog);
+
+            // a refused caller naming another user leaves the session's user as it was
+            Assert.Equal(HttpStatusCode.OK, Get(Query("NETNET")).StatusCode);
+            Assert.EndsWith("Error.aspx", Get(Query("NETNET").Replace("a@b.com", "c@d.com")).Headers.Location.OriginalString);
+            Assert.Equal(HttpStatusCode.OK, Get(Query("NETNET").Replace("UserID=a@b.com", "Periodicity=7")).StatusCode);
         }
 
         #endregion
@@ -104,11 +110,12 @@ namespace LORVETRO.PaymentGateway.Tests
         }
 
         [Fact]
-        public void SsoListedProductNeedsItsKey()
+        public void SsoListedAndIpoProductsNeedTheirKey()
         {
             Assert.Equal(HttpStatusCode.OK, Get(Query("xplaza")).StatusCode);
             Assert.EndsWith("Error.aspx", Get(Query("XPLAZA").Replace(Key(), "wrong")).Headers.Location.OriginalString);
-            Assert.Equal(HttpStatusCode.OK, Get(Query("MutualFund").Replace(Key(), "")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Get(Query("MutualFund")).StatusCode);
+            Assert.EndsWith("Error.aspx", Get(Query("MutualFund").Replace(Key(), "")).Headers.Location.OriginalString);
         }
 
         [Fact]
@@ -132,9 +139,19 @@ namespace LORVETRO.PaymentGateway.Tests
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(strThisFile), "..", "..", "src", "processingweb", "LORVETRO.PaymentGateway"));
         }
 
+        private static string Setting(string strKey)
+        {
+            return XDocument.Load(Path.Combine(strSiteFolder, "web.config"))
+                .Descendants("add").First(a => (string)a.Attribute("key") == strKey).Attribute("value").Value;
+        }
+
+        // the calling product's key: HMAC-SHA256 of "UserID|GroupId|0" with the shared secret
         private static string Key()
         {
-            return LORVETRO.iNetNet.CommonMethods.GetSessionId("a@b.com", "5", 0);
+            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("SESSION_KEY_SECRET"))))
+            {
+                return string.Concat(hmac.ComputeHash(Encoding.UTF8.GetBytes("a@b.com|5|0")).Select(b => b.ToString("x2")));
+            }
         }
 
         private static string Query(string strProduct)

@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -5,12 +6,13 @@ namespace LORVETRO.iNetNet
 {
     public class CommonMethods
     {
-        // the session key that the calling product computes too: lower-case hex SHA-256 of "emailId|groupId|n"
+        // the session key that the calling product computes too: lower-case hex HMAC-SHA256 of "emailId|groupId|n",
+        // keyed with the SESSION_KEY_SECRET that this site and the calling products share
         public static string GetSessionId(string strEmailId, string strGroupId, int nSession)
         {
-            using (SHA256 sha = SHA256.Create())
+            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["SESSION_KEY_SECRET"])))
             {
-                byte[] arrHash = sha.ComputeHash(Encoding.UTF8.GetBytes(strEmailId + "|" + strGroupId + "|" + nSession));
+                byte[] arrHash = hmac.ComputeHash(Encoding.UTF8.GetBytes(strEmailId + "|" + strGroupId + "|" + nSession));
                 StringBuilder sb = new StringBuilder();
                 foreach (byte b in arrHash)
                 {

@@ -22,6 +22,7 @@ namespace LORVETRO.PaymentGateway
         private string strKey;
         private string strSessionKey;
         private string strManagerId;
+        private string strUserID;
         private StringBuilder sb;
 
         //code added from the Master Page
@@ -44,8 +45,8 @@ namespace LORVETRO.PaymentGateway
         {
             try
             {
-                Session["UserID"] = Request.QueryString["UserID"].ToString().Trim();
-                Session["GroupId"] = Request.QueryString["GroupId"].ToString().Trim();
+                strUserID = Request.QueryString["UserID"].ToString().Trim();
+                strGroupID = Request.QueryString["GroupId"].ToString().Trim();
                 if (Session["MODE"].ToString() != "")
                 {
                     if (Session["MODE"].ToString() != "Streaming")
@@ -75,12 +76,12 @@ namespace LORVETRO.PaymentGateway
 
                     sb = new StringBuilder();
                     strErrMsg = "";
-                    strEmailId = Convert.ToString(Session["UserID"]);
+                    strEmailId = strUserID ?? Convert.ToString(Session["UserID"]);
 
                     // set default URL on page load
                     hdUrl.Value = "";
 
-                    if (Session["UserID"] == null || Session["UserID"].ToString() == "")
+                    if (strEmailId == "")
                     {
                         ErrorLog(df, "SendData1.aspx", "Page Load", strErrMsg, "Unauthorised.htm");
                         return;
@@ -112,7 +113,6 @@ namespace LORVETRO.PaymentGateway
                     // generate the session id based on the email and groupId
                     strSessionKey = LORVETRO.iNetNet.CommonMethods.GetSessionId(strEmailId, strGroupID, 0);
 
-                    Session["GroupId"] = strGroupID;
                     Session["SessionID"] = strKey;
                     Session["Product"] = strProduct;
 
@@ -130,7 +130,11 @@ namespace LORVETRO.PaymentGateway
                     }
                     else if (strProduct.Trim().ToUpper() == "IPO" || strProduct.Trim().ToUpper() == "MUTUALFUND")
                     {
-                        bTransOk = true;
+                        if (strKey != strSessionKey)
+                        {
+                            strErrMsg = "Page Load: Session is invalid for " + strProduct.ToUpper() + " user.";
+                            bTransOk = false;
+                        }
                     }
                     else
                     {
@@ -174,6 +178,7 @@ namespace LORVETRO.PaymentGateway
                     }
 
                     Session["UserID"] = strEmailId;
+                    Session["GroupId"] = strGroupID;
 
                     hdManagerId.Value = Request.QueryString["ManagerId"].ToString();
                     strManagerId = hdManagerId.Value.ToString();
