@@ -21,6 +21,7 @@ namespace LORVETRO.PaymentGateway.Tests
         private const string strPageUrl = "http://127.0.0.1:8080/SendDataTechProcess.aspx";
         private static readonly string strSiteFolder = SiteFolder();
         private static readonly string strConnString = Setting("PG_CONN_STRING");
+        private static readonly string strSecret = Setting("SESSION_KEY_SECRET");
         private readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 
         public SendDataTechProcessTests()
@@ -148,7 +149,7 @@ namespace LORVETRO.PaymentGateway.Tests
         // the calling product's key: HMAC-SHA256 of "UserID|GroupId|0" with the shared secret
         private static string Key()
         {
-            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Setting("SESSION_KEY_SECRET"))))
+            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(strSecret)))
             {
                 return string.Concat(hmac.ComputeHash(Encoding.UTF8.GetBytes("a@b.com|5|0")).Select(b => b.ToString("x2")));
             }
