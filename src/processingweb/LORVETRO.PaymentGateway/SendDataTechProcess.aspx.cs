@@ -45,8 +45,8 @@ namespace LORVETRO.PaymentGateway
         {
             try
             {
-                strUserID = Request.QueryString["UserID"].ToString().Trim();
-                strGroupID = Request.QueryString["GroupId"].ToString().Trim();
+                strUserID = Request.QueryString["UserID"].Trim();
+                strGroupID = Request.QueryString["GroupId"].Trim();
                 if (Session["MODE"].ToString() != "")
                 {
                     if (Session["MODE"].ToString() != "Streaming")
@@ -95,15 +95,15 @@ namespace LORVETRO.PaymentGateway
                     }
 
                     hdProduct.Value = Request.QueryString["Product"].ToString();
-                    strProduct = hdProduct.Value.ToString();
+                    strProduct = hdProduct.Value;
                     sb.Append("Product passed is: ").Append(strProduct);
 
-                    hdUserGroupId.Value = Request.QueryString["GroupId"].ToString().Trim();
-                    strGroupID = hdUserGroupId.Value.ToString();
+                    hdUserGroupId.Value = Request.QueryString["GroupId"].Trim();
+                    strGroupID = hdUserGroupId.Value;
                     sb.Append("GroupId passed is: ").Append(strGroupID);
 
                     hdKey.Value = Request.QueryString["Key"].ToString();
-                    strKey = hdKey.Value.ToString();
+                    strKey = hdKey.Value;
                     sb.Append("Key passed is: ").Append(string.IsNullOrEmpty(strKey) ? "" : "****");
 
                     strPeriodicity = Convert.ToString(Request.QueryString["Periodicity"]);
@@ -181,7 +181,7 @@ namespace LORVETRO.PaymentGateway
                     Session["GroupId"] = strGroupID;
 
                     hdManagerId.Value = Request.QueryString["ManagerId"].ToString();
-                    strManagerId = hdManagerId.Value.ToString();
+                    strManagerId = hdManagerId.Value;
                     sb.Append("ManagerId passed is: ").Append(strManagerId);
 
                     strTransOk = sb.ToString();
@@ -200,9 +200,9 @@ namespace LORVETRO.PaymentGateway
                     }
 
 
-                    if ((Request.QueryString["NavigatefromSendData"] != null) && (Request.QueryString["NavigatefromSendData"].ToString().Trim().ToUpper().Equals("Y")))
+                    if ((Request.QueryString["NavigatefromSendData"] != null) && (Request.QueryString["NavigatefromSendData"].Trim().ToUpper().Equals("Y")))
                     {
-                        strBank = Request.QueryString["BankId"].ToString().Trim();
+                        strBank = Request.QueryString["BankId"].Trim();
                         strInterface = "EXEC stp_GetActiveBankDetails '" + EscapeSql(strBank) + "'";
                         ViewState["BankId"] = strBank;
                     }
@@ -259,7 +259,7 @@ namespace LORVETRO.PaymentGateway
         {
             try
             {
-                if (cmbPeriodicity.SelectedValue.ToString() == "Select Product")
+                if (cmbPeriodicity.SelectedValue == "Select Product")
                 {
                     return;
                 }
@@ -269,7 +269,7 @@ namespace LORVETRO.PaymentGateway
                 DataSet ds;
                 int retVal = 0;
                 string errMsg = "", strQuery2 = "";
-                if (ConfigManager.XPLAZA_ACTIVE_STATUS.ToString().Trim().ToUpper() == "ON")
+                if (ConfigManager.XPLAZA_ACTIVE_STATUS.Trim().ToUpper() == "ON")
                 {
                     strQuery2 = "EXEC stp_GetBankMerchantAndGroupId '" + EscapeSql(ViewState["BankId"].ToString()) + "', ";
                     strQuery2 = strQuery2 + "'" + EscapeSql(cmbPeriodicity.Items[cmbPeriodicity.SelectedIndex].Value) + "', '" + EscapeSql(hdUserGroupId.Value.Trim()) + "'";
