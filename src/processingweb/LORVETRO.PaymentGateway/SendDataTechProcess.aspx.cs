@@ -63,9 +63,9 @@ namespace LORVETRO.PaymentGateway
             {
                 df = new DataFetcher(GenericConfigManager.PG_CONN_STRING);
 
-                string strErrMsg, strEmailId, strManagerid, strProcessResult;
+                string strErrMsg, strEmailId;
                 bool bTransOk;
-                string strTransOk, strBank, strInterfaceType;
+                string strBank, strInterfaceType;
                 DataSet dsBankListCommand;
                 int nSQLERRCODE;
                 string strSQLSTATE, strPeriodicity;
@@ -184,8 +184,7 @@ namespace LORVETRO.PaymentGateway
                     strManagerId = hdManagerId.Value;
                     sb.Append("ManagerId passed is: ").Append(strManagerId);
 
-                    strTransOk = sb.ToString();
-                    LogWriter.WriteLog("frmSendData.aspx", "Page_Load", strTransOk, "PG");
+                    LogWriter.WriteLog("frmSendData.aspx", "Page_Load", sb.ToString(), "PG");
                     string strInterface = "";
 
                     hdUserID.Value = Session["UserID"].ToString();
@@ -207,7 +206,6 @@ namespace LORVETRO.PaymentGateway
                         ViewState["BankId"] = strBank;
                     }
 
-                    dsBankListCommand = new DataSet();
                     nSQLERRCODE = 0;
                     strSQLSTATE = "";
                     dsBankListCommand = df.ExecuteDataSet(strInterface, ref nSQLERRCODE, ref strSQLSTATE);
@@ -235,10 +233,7 @@ namespace LORVETRO.PaymentGateway
                 }
                 else
                 {
-                    strManagerid = hdContent.Value;
-
-                    strProcessResult = strManagerid;
-                    string[] arrProductdetails = strProcessResult.Split('$');
+                    string[] arrProductdetails = hdContent.Value.Split('$');
                 }
             }
             catch (System.Threading.ThreadAbortException tex)
@@ -392,12 +387,10 @@ namespace LORVETRO.PaymentGateway
         public void FillDropDown(DataFetcher df, string strQuery, System.Web.UI.WebControls.DropDownList dr, string strDataTextField, string strDataValField, string strSelectedValue)
         {
 
-            DataSet ds = new DataSet();
-
             int retVal = 0;
             string errMsg = "";
 
-            ds = df.ExecuteDataSet(strQuery, ref retVal, ref errMsg);
+            DataSet ds = df.ExecuteDataSet(strQuery, ref retVal, ref errMsg);
             df.CloseConnection();
 
             DataTable dtAll = ds.Tables[0];
@@ -419,9 +412,7 @@ namespace LORVETRO.PaymentGateway
             txtAmount.Disabled = false;
             if (strSelectedValue != string.Empty)
             {
-                object o = null;
-                EventArgs evargs = null;
-                cmbPeriodicity_SelectedIndexChanged(o, evargs);
+                cmbPeriodicity_SelectedIndexChanged(null, null);
             }
         }
 
