@@ -66,7 +66,7 @@ namespace LORVETRO.PaymentGateway
                 string strErrMsg, strEmailId;
                 bool bTransOk;
                 string strBank, strInterfaceType;
-                DataSet dsBankListCommand;
+                DataSet dsBankList;
                 int nSQLERRCODE;
                 string strSQLSTATE, strPeriodicity;
 
@@ -185,7 +185,7 @@ namespace LORVETRO.PaymentGateway
                     sb.Append("ManagerId passed is: ").Append(strManagerId);
 
                     LogWriter.WriteLog("frmSendData.aspx", "Page_Load", sb.ToString(), "PG");
-                    string strInterface = "";
+                    string strBankQuery = "";
 
                     hdUserID.Value = Session["UserID"].ToString();
 
@@ -195,37 +195,37 @@ namespace LORVETRO.PaymentGateway
 
                     if (Request.QueryString["NavigatefromSendData"] == null)
                     {
-                        strInterface = "EXEC stp_GetActiveBankDetails";
+                        strBankQuery = "EXEC stp_GetActiveBankDetails";
                     }
 
 
                     if ((Request.QueryString["NavigatefromSendData"] != null) && (Request.QueryString["NavigatefromSendData"].Trim().ToUpper().Equals("Y")))
                     {
                         strBank = Request.QueryString["BankId"].Trim();
-                        strInterface = "EXEC stp_GetActiveBankDetails '" + EscapeSql(strBank) + "'";
+                        strBankQuery = "EXEC stp_GetActiveBankDetails '" + EscapeSql(strBank) + "'";
                         ViewState["BankId"] = strBank;
                     }
 
                     nSQLERRCODE = 0;
                     strSQLSTATE = "";
-                    dsBankListCommand = df.ExecuteDataSet(strInterface, ref nSQLERRCODE, ref strSQLSTATE);
+                    dsBankList = df.ExecuteDataSet(strBankQuery, ref nSQLERRCODE, ref strSQLSTATE);
                     df.CloseConnection();
 
                     // Get the first bank details
                     if (Request.QueryString["NavigatefromSendData"] == null)
                     {
-                        if (dsBankListCommand.Tables[0].Rows.Count == 2)
+                        if (dsBankList.Tables[0].Rows.Count == 2)
                         {
-                            strBank = dsBankListCommand.Tables[0].Rows[1]["sBankName"].ToString();
-                            strBank = dsBankListCommand.Tables[0].Rows[1]["sBankId"].ToString();
+                            strBank = dsBankList.Tables[0].Rows[1]["sBankName"].ToString();
+                            strBank = dsBankList.Tables[0].Rows[1]["sBankId"].ToString();
                             ViewState["BankId"] = strBank;
-                            strInterfaceType = dsBankListCommand.Tables[0].Rows[1]["sInterfaceType"].ToString();
+                            strInterfaceType = dsBankList.Tables[0].Rows[1]["sInterfaceType"].ToString();
                         }
                     }
                     else if ((Request.QueryString["NavigatefromSendData"] != null))
                     {
-                        dsBankListCommand.Tables[0].Rows[0]["sBankName"].ToString().Trim();
-                        strInterfaceType = dsBankListCommand.Tables[0].Rows[0]["sInterfaceType"].ToString().Trim();
+                        dsBankList.Tables[0].Rows[0]["sBankName"].ToString().Trim();
+                        strInterfaceType = dsBankList.Tables[0].Rows[0]["sInterfaceType"].ToString().Trim();
                     }
 
                     hidManagerVersion.Value = LORVETRO.SessionManager.GetLoggedinUser.ManagerVersion;
